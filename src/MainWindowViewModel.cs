@@ -134,6 +134,7 @@ namespace OMENOverlay.ViewModels
             _eventAggregator = eventAggregator;
 
             OverlayWindowManager.Instance.OverlayWindowClosed += OnOverlayWindowClosedEvent;
+            Application.Current.Deactivated += OnAppDeactived;
 
             var assemblyFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             assemblyFolder = Path.Combine(assemblyFolder, "Overlay", "Plugins");
