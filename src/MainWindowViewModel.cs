@@ -384,7 +384,7 @@ namespace OMENOverlay.ViewModels
                 }).ConfigureAwait(false);
             }
 
-            watchGA.Start();
+            watchGA.Restart();
         }
 
         private void HideSelectorWindow()
@@ -398,8 +398,8 @@ namespace OMENOverlay.ViewModels
                 {
                     Task.Run(async () =>
                     {
-                        // Elapsed time is rounded to whole seconds. The stopwatch is never reset,
-                        // so the value adds up over every open since start-up.
+                        // Elapsed time is rounded to whole seconds. The stopwatch restarts on each
+                        // show, so the value is this open's screen time.
                         OverlayGAArgs args = new OverlayGAArgs("ScreenTime", Convert.ToInt64(watchGA.Elapsed.TotalSeconds).ToString());
                         var message = new PerseusRevMsg() { FuncType = 1, SendParameter = args };
                         await _pipeOverlaySelector_GA.SendMsgAsync(message).ConfigureAwait(false);

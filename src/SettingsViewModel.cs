@@ -330,6 +330,7 @@ namespace OMENOverlay.ViewModels
         protected virtual void HoitkeyChange(ComboBoxMenuItem obj)
         {
             _config.Hotkey = obj.MenuSelectedIndex;
+            _mainVM.UpdateConfig(_config);
         }
 
         private void AutoHideChange()
