@@ -70,7 +70,7 @@ namespace OMENOverlay.ViewModels
 
         private DelegateCommand<object> _windowCloseCommand;
 
-        private System.Timers.Timer autoHidTimer = new System.Timers.Timer();
+        private System.Timers.Timer autoHideTimer = new System.Timers.Timer();
         private const string LAUNCH_OGH_CMD = @"shell:appsfolder\AD2F1837.OMENCommandCenter_v10z8vjag6ke6!AD2F1837.OMENCommandCenter";
 
         private static readonly string OVERLAY_FOLDER = "Overlay";
@@ -152,7 +152,7 @@ namespace OMENOverlay.ViewModels
 
             LoadedCommand = new DelegateCommand(this.WindowLoaded);
 
-            autoHidTimer.Elapsed += new ElapsedEventHandler(AutoHideTimer_Elapsed);
+            autoHideTimer.Elapsed += new ElapsedEventHandler(AutoHideTimer_Elapsed);
 
             // Runs once here with the default config so widgets get valid styling before the
             // config file is read in WindowLoaded.
@@ -211,7 +211,7 @@ namespace OMENOverlay.ViewModels
         {
             // The timer fires once per start. Restarting is left to FuncType 3 messages, the
             // hotkey and config updates.
-            autoHidTimer.Stop();
+            autoHideTimer.Stop();
             // Elapsed runs on a thread-pool thread, so hiding is marshalled to the dispatcher.
             if (!_settingWindowLaunched)
                 Application.Current.Dispatcher.BeginInvoke(
@@ -314,10 +314,10 @@ namespace OMENOverlay.ViewModels
             {
                 if (_config.AutoHideEnabled == true)
                 {
-                    autoHidTimer.Stop();
+                    autoHideTimer.Stop();
                     if (OverlayWindowManager.Instance.IsActived == true && _settingWindowLaunched == false)
                     {
-                        autoHidTimer.Start();
+                        autoHideTimer.Start();
                     }
                 }
             }
@@ -457,7 +457,7 @@ namespace OMENOverlay.ViewModels
                 // widgets.
                 if (_config.AutoHideEnabled == true && OverlayWindowManager.Instance.IsActived == true && _settingWindowLaunched == false)
                 {
-                    autoHidTimer.Start();
+                    autoHideTimer.Start();
                 }
             }
             else
@@ -498,15 +498,15 @@ namespace OMENOverlay.ViewModels
 
         public void UpdateAutoHideTimer()
         {
-            autoHidTimer.Stop();
+            autoHideTimer.Stop();
             // AutoHideTime is in seconds and Interval in milliseconds: 5 becomes 5000. A value of
             // 0 makes the Interval setter throw.
-            autoHidTimer.Interval = _config.AutoHideTime * 1000;
+            autoHideTimer.Interval = _config.AutoHideTime * 1000;
             // Starts only while the overlay is visible and settings are closed. Otherwise the
             // timer stays stopped until the next show or activity message.
             if (_config.AutoHideEnabled == true && OverlayWindowManager.Instance.IsActived == true && _settingWindowLaunched == false)
             {
-                autoHidTimer.Start();
+                autoHideTimer.Start();
             }
         }
 
@@ -549,14 +549,14 @@ namespace OMENOverlay.ViewModels
             UpdateAutoHideTimer();
         }
 
-        public void SettingLaunchd()
+        public void SettingLaunched()
         {
-            autoHidTimer.Stop();
+            autoHideTimer.Stop();
         }
 
         public void ResetAutoHide()
         {
-            autoHidTimer.Stop();
+            autoHideTimer.Stop();
             UpdateAutoHideTimer();
         }
 

@@ -90,8 +90,8 @@ namespace OMENOverlay.ViewModels
         private DelegateCommand<ComboBoxMenuItem> _comboBoxSelectedChangeCommand;
         private DelegateCommand<MenuItem> _textBasicColorCommand;
         private DelegateCommand _autoHideCommand;
-        private DelegateCommand _tranparencyDragStartedCommand;
-        private DelegateCommand _tranparencyTimeDragCompletedCommand;
+        private DelegateCommand _transparencyDragStartedCommand;
+        private DelegateCommand _transparencyDragCompletedCommand;
 
         public enum ColorPicker
         {
@@ -144,15 +144,15 @@ namespace OMENOverlay.ViewModels
         public DelegateCommand<object> RGBTextBoxCommand => _rgbTextBoxCommand ??= new DelegateCommand<object>(OnRGBTextBoxEvent);
         public ObservableCollection<MenuItem> TextColorCollection { get => _textColorCollection; set => SetProperty(ref _textColorCollection, value); }
         public DelegateCommand<ComboBoxMenuItem> ComboBoxSelectedChangeCommand => _comboBoxSelectedChangeCommand ??=
-            new DelegateCommand<ComboBoxMenuItem>(HoitkeyChange);
+            new DelegateCommand<ComboBoxMenuItem>(HotkeyChange);
 
         public DelegateCommand<MenuItem> TextBasicColorCommand => _textBasicColorCommand ??=
             new DelegateCommand<MenuItem>(TextBasicColorChange);
         public DelegateCommand AutoHideCommand => _autoHideCommand ??=
             new DelegateCommand(AutoHideChange);
-        public DelegateCommand TranparencyDragStartedCommand => _tranparencyDragStartedCommand ??=
+        public DelegateCommand TransparencyDragStartedCommand => _transparencyDragStartedCommand ??=
             new DelegateCommand(DragStarted);
-        public DelegateCommand TranparencyDragCompletedCommand => _tranparencyTimeDragCompletedCommand ??=
+        public DelegateCommand TransparencyDragCompletedCommand => _transparencyDragCompletedCommand ??=
             new DelegateCommand(DragCompleted);
 
         private DelegateCommand<MenuItem> _colorPickerBasicAdvClickCommand;
@@ -327,7 +327,7 @@ namespace OMENOverlay.ViewModels
             return menulist;
         }
 
-        protected virtual void HoitkeyChange(ComboBoxMenuItem obj)
+        protected virtual void HotkeyChange(ComboBoxMenuItem obj)
         {
             _config.Hotkey = obj.MenuSelectedIndex;
             _mainVM.UpdateConfig(_config);

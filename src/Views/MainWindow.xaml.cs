@@ -50,7 +50,7 @@ namespace OMENOverlay.Views
         {
             var app = (App)Application.Current;
             _viewModel._settingWindowLaunched = true;
-            _viewModel.SettingLaunchd();
+            _viewModel.SettingLaunched();
             var settingsViewModel = new SettingsViewModel(app.EventAggregator, app.Container, app.RegionManager) { _mainVM = _viewModel };
             new SettingsWindow(settingsViewModel) { Owner = this }.ShowDialog();
             settingsViewModel.SaveFinalConfigFile();

@@ -46,13 +46,13 @@ namespace OMENOverlay.Views
         private void Transparency_DragStarted(object sender, RoutedEventArgs e)
         {
             _isTransparencyDragging = true;
-            _viewModel.TranparencyDragStartedCommand.Execute(null);
+            _viewModel.TransparencyDragStartedCommand.Execute(null);
         }
 
         private void Transparency_DragCompleted(object sender, RoutedEventArgs e)
         {
             _isTransparencyDragging = false;
-            _viewModel.TranparencyDragCompletedCommand.Execute(null);
+            _viewModel.TransparencyDragCompletedCommand.Execute(null);
         }
 
         private void Hue_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
