@@ -173,7 +173,7 @@ namespace OMENOverlay.ViewModels
             _fh = new FileHandler();
             // Blocks the UI thread until the config is read. ConfigureAwait(false) keeps the
             // continuation off the dispatcher, so Wait cannot deadlock on it.
-            Task<List<FileHandler.Config>> tlist = Task.Run(async () => { var list = await _fh.ReadConfigFile().ConfigureAwait(false); return list; });
+            Task<List<FileHandler.Config>> tlist = Task.Run(async () => await _fh.ReadConfigFile().ConfigureAwait(false));
             tlist.Wait();
             // An empty list keeps the current config.
             if (tlist.Result.Count > 0)
@@ -284,7 +284,7 @@ namespace OMENOverlay.ViewModels
             }
             else if (message.FuncType == 2)
             {
-                _log.Info(string.Format("ReceiveMsg - Mouse click event"));
+                _log.Info("ReceiveMsg - Mouse click event");
                 if (OverlayWindowManager.Instance.IsActived == false)
                 {
                     // Ignore mouse click event if Overlay windows is hidden
@@ -449,7 +449,7 @@ namespace OMENOverlay.ViewModels
 
         private void HitHotkey()
         {
-            _log.Info($"HitHotkey");
+            _log.Info("HitHotkey");
             if (OverlayWindowManager.Instance.IsActived == false)
             {
                 ShowAllWindows();
@@ -472,7 +472,7 @@ namespace OMENOverlay.ViewModels
 
         public void UpdateConfig()
         {
-            Task<List<FileHandler.Config>> tlist = Task.Run(async () => { var list = await _fh.ReadConfigFile().ConfigureAwait(false); return list; });
+            Task<List<FileHandler.Config>> tlist = Task.Run(async () => await _fh.ReadConfigFile().ConfigureAwait(false));
             tlist.Wait();
             if (tlist.Result.Count > 0)
             {

@@ -250,14 +250,14 @@ namespace OMENOverlay.ViewModels
                 // Saturation is derived first so later slider moves keep the stored colour's
                 // saturation instead of the default 1.
                 _saturationValue = KBAdvColorConverter.ConvertRGBtoHSL(
-                    (double)_config.TextColor_R, (double)_config.TextColor_G, (double)_config.TextColor_B,
-                    HP.Omen.Core.UI.Common.Converter.SharedLightingConsts.HSL.Sat);
+                    _config.TextColor_R, _config.TextColor_G, _config.TextColor_B,
+                    SharedLightingConsts.HSL.Sat);
                 HueValue = KBAdvColorConverter.ConvertRGBtoHSL(
-                    (double)_config.TextColor_R, (double)_config.TextColor_G, (double)_config.TextColor_B,
-                    HP.Omen.Core.UI.Common.Converter.SharedLightingConsts.HSL.Hue);
+                    _config.TextColor_R, _config.TextColor_G, _config.TextColor_B,
+                    SharedLightingConsts.HSL.Hue);
                 BrightValue = KBAdvColorConverter.ConvertRGBtoHSL(
-                    (double)_config.TextColor_R, (double)_config.TextColor_G, (double)_config.TextColor_B,
-                    HP.Omen.Core.UI.Common.Converter.SharedLightingConsts.HSL.Light);
+                    _config.TextColor_R, _config.TextColor_G, _config.TextColor_B,
+                    SharedLightingConsts.HSL.Light);
                 ActiveTextColor = new SolidColorBrush(Color.FromRgb(
                     (byte)_config.TextColor_R, (byte)_config.TextColor_G, (byte)_config.TextColor_B));
             }
@@ -286,7 +286,7 @@ namespace OMENOverlay.ViewModels
                         Convert.ToByte(TextColor.TextBasicColorDefinition[index].G),
                         Convert.ToByte(TextColor.TextBasicColorDefinition[index].B))
                 },
-                MenuChecked = (_config.TextColorIndex == index) ? true : false,
+                MenuChecked = _config.TextColorIndex == index,
                 MenuCommand = cmd
             };
 
@@ -476,7 +476,7 @@ namespace OMENOverlay.ViewModels
 
                 HueValue = 0;
                 BrightValue = 100;
-                var brush = new SolidColorBrush(Color.FromRgb((byte)255, (byte)255, (byte)255));
+                var brush = new SolidColorBrush(Color.FromRgb(255, 255, 255));
                 HueThumbColor = BrightThumbColor = brush;
                 SetTextColorAsAdvanced(brush);
             }
@@ -504,7 +504,7 @@ namespace OMENOverlay.ViewModels
             if (hValue < 0) hValue = 0;
             if (lValue < 0) lValue = 0;
 
-            double hue = Convert.ToDouble((int)Math.Round(hValue, 0));
+            double hue = Math.Round(hValue, 0);
             // rgb 로 변환해서 color 변환
             double light = lValue / 100;
 
@@ -625,11 +625,7 @@ namespace OMENOverlay.ViewModels
         {
             // The read runs on a pool thread with ConfigureAwait(false) so Wait cannot deadlock
             // the UI thread it blocks.
-            var loadConfig = Task.Run(async () =>
-            {
-                var result = await _fh.ReadConfigFile().ConfigureAwait(false);
-                return result;
-            });
+            var loadConfig = Task.Run(async () => await _fh.ReadConfigFile().ConfigureAwait(false));
 
             loadConfig.Wait();
 
@@ -640,9 +636,6 @@ namespace OMENOverlay.ViewModels
             }
             else
             {
-                int bkgTransparency = 100;
-                int textTransparency = 100;
-
                 return new List<FileHandler.Config>()
                 {
                     new FileHandler.Config()
@@ -652,8 +645,8 @@ namespace OMENOverlay.ViewModels
                         Hotkey=0,
                         AutoHideEnabled=true,
                         AutoHideTime=5,
-                        BackgroundTransparency= bkgTransparency,
-                        TextTransparency= textTransparency,
+                        BackgroundTransparency=100,
+                        TextTransparency=100,
                         TextColorIndex=0,
                         TextColor_R=238,
                         TextColor_G=238,
