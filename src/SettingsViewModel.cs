@@ -319,9 +319,9 @@ namespace OMENOverlay.ViewModels
         {
             var menulist = new ObservableCollection<MenuItem>()
             {
-                new MenuItem {MenuIndex=CommonColorPickerConsts.Red, MenuName = _rgbValue[0], MenuAdvancedCommand = RGBTextBoxCommand},
-                new MenuItem {MenuIndex=CommonColorPickerConsts.Green, MenuName = _rgbValue[1], MenuAdvancedCommand = RGBTextBoxCommand},
-                new MenuItem {MenuIndex=CommonColorPickerConsts.Blue, MenuName = _rgbValue[2], MenuAdvancedCommand = RGBTextBoxCommand}
+                new MenuItem {MenuIndex=CommonColorPickerConsts.Red, MenuName = _rgbValue[CommonColorPickerConsts.Red], MenuAdvancedCommand = RGBTextBoxCommand},
+                new MenuItem {MenuIndex=CommonColorPickerConsts.Green, MenuName = _rgbValue[CommonColorPickerConsts.Green], MenuAdvancedCommand = RGBTextBoxCommand},
+                new MenuItem {MenuIndex=CommonColorPickerConsts.Blue, MenuName = _rgbValue[CommonColorPickerConsts.Blue], MenuAdvancedCommand = RGBTextBoxCommand}
             };
 
             return menulist;
@@ -531,9 +531,9 @@ namespace OMENOverlay.ViewModels
         {
             // _rgbValue is updated together with the boxes so the TextChanged handler sees no
             // difference and does not treat this as user input.
-            RGBTextBoxCollection[0].MenuName = _rgbValue[0] = brush.Color.R.ToString();
-            RGBTextBoxCollection[1].MenuName = _rgbValue[1] = brush.Color.G.ToString();
-            RGBTextBoxCollection[2].MenuName = _rgbValue[2] = brush.Color.B.ToString();
+            RGBTextBoxCollection[CommonColorPickerConsts.Red].MenuName = _rgbValue[CommonColorPickerConsts.Red] = brush.Color.R.ToString();
+            RGBTextBoxCollection[CommonColorPickerConsts.Green].MenuName = _rgbValue[CommonColorPickerConsts.Green] = brush.Color.G.ToString();
+            RGBTextBoxCollection[CommonColorPickerConsts.Blue].MenuName = _rgbValue[CommonColorPickerConsts.Blue] = brush.Color.B.ToString();
         }
 
         [ExcludeFromCodeCoverage]
@@ -570,9 +570,9 @@ namespace OMENOverlay.ViewModels
 
                         _rgbValue[index] = RGBTextBoxCollection[index].MenuName;
 
-                        byte red = byte.Parse(_rgbValue[0]);
-                        byte green = byte.Parse(_rgbValue[1]);
-                        byte blue = byte.Parse(_rgbValue[2]);
+                        byte red = byte.Parse(_rgbValue[CommonColorPickerConsts.Red]);
+                        byte green = byte.Parse(_rgbValue[CommonColorPickerConsts.Green]);
+                        byte blue = byte.Parse(_rgbValue[CommonColorPickerConsts.Blue]);
 
                         var brush = new SolidColorBrush(Color.FromRgb(red, green, blue));
                         _saturationValue = KBAdvColorConverter.ConvertRGBtoHSL(red, green, blue, SharedLightingConsts.HSL.Sat);
